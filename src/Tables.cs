@@ -11,8 +11,7 @@ namespace CyvoNo
         }
 
         /// <summary>
-        /// Returns 0 for an unknown number only if Read yields a row; with no row, IsDBNull is
-        /// reached without data.
+        /// Returns 0 for an unknown number.
         /// </summary>
         public static int GetTableId(int fTableNo)
         {
@@ -22,10 +21,9 @@ namespace CyvoNo
             Komenda.CommandText = "select ID_ST from STOLY where NR_ST = @nr_st";
             Komenda.Parameters.AddWithValue("@nr_st", fTableNo);
             SQLiteDataReader Czytnik = Komenda.ExecuteReader();
-            Czytnik.Read();
 
-            // A NULL column maps to 0, so 0 also stands for "not found".
-            if (!Czytnik.IsDBNull(0))
+            // No row or a NULL column maps to 0, so 0 stands for "not found".
+            if (Czytnik.Read() && !Czytnik.IsDBNull(0))
             {
                 result = Czytnik.GetInt32(0);
             }

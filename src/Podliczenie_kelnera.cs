@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace CyvoNo
+{
+    public class Podliczenie_kelnera : System.Windows.Forms.Form
+    {
+
+    }
+}
