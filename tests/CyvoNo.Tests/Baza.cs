@@ -12,7 +12,6 @@ namespace CyvoNo.Tests
     {
         public static readonly string Plik = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bonownik.db");
         static readonly string Wzor = Plik + ".wzor";
-        static readonly string Adres = System.Environment.GetEnvironmentVariable("SERWER_TESTOW") ?? "127.0.0.1";
         static Serwer serwer;
 
         /// <summary>
@@ -24,7 +23,7 @@ namespace CyvoNo.Tests
             Zamknij();
             File.Delete(Plik);
             Okno_gl okno = new Okno_gl();
-            KonfiguracjaPolaczen.SetSerwerMobile(Adres);
+            KonfiguracjaPolaczen.SetSerwerMobile("127.0.0.1");
             return okno;
         }
 
@@ -36,7 +35,7 @@ namespace CyvoNo.Tests
             if (serwer == null)
             {
                 serwer = new Serwer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "restauracja.sql"));
-                serwer.Start(System.Net.IPAddress.Parse(Adres), 2924);
+                serwer.Start(System.Net.IPAddress.Loopback, 2924);
             }
         }
 
@@ -70,10 +69,44 @@ namespace CyvoNo.Tests
             Uprawnienia.Load();
         }
 
-        static void Zamknij()
+        /// <summary>
+        /// A bill at table fNrStolika with one line of each article, saved as Rachunki saves it,
+        /// then given fStatus.
+        /// </summary>
+        public static Bill Rachunek(int fNrStolika, int fStatus, params int[] fArtykuly)
+        {
+            Bill bill = new Bill();
+            bill.InitNew(Tables.GetTableId(fNrStolika));
+            foreach (int art in fArtykuly)
+                bill.AddItem(art);
+            bill.Update();
+            Bills.SetShipmentStatus(bill.GetId(), fStatus);
+            return bill;
+        }
+
+        /// <summary>
+        /// Runs fTekst on the program's database with the values as @p0, @p1...; gives the first
+        /// column of the first row.
+        /// </summary>
+        public static object Sql(string fTekst, params object[] fWartosci)
+        {
+            System.Data.SQLite.SQLiteCommand cmd = glob.bazalite.CreateCommand();
+            cmd.CommandText = fTekst;
+            for (int i = 0; i < fWartosci.Length; i++)
+                cmd.Parameters.AddWithValue("@p" + i, fWartosci[i]);
+            return cmd.ExecuteScalar();
+        }
+
+        /// <summary>
+        /// Closes the program's connection for good: the program leaves readers open, which keep
+        /// the file locked until they are collected.
+        /// </summary>
+        public static void Zamknij()
         {
             if (glob.bazalite != null)
                 glob.bazalite.Close();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
     }
 }

@@ -34,7 +34,12 @@ namespace CyvoNo.Tests
                     okno.Close();
                 }
                 else if (odpowiedzi.Count > 0)
-                    odpowiedzi.Dequeue()(okno);
+                {
+                    // Answered after this tick, since no tick comes while one runs and the
+                    // answer may open more windows.
+                    Action<Form> odpowiedz = odpowiedzi.Dequeue();
+                    okno.BeginInvoke((MethodInvoker)(() => odpowiedz(okno)));
+                }
                 else
                 {
                     komunikaty.Add("nieoczekiwane okno " + okno.Name);
@@ -86,6 +91,23 @@ namespace CyvoNo.Tests
         {
             fLista.Items[fWiersz].Focused = true;
             fLista.Items[fWiersz].Selected = true;
+        }
+
+        /// <summary>
+        /// Taps row fWiersz of a list that acts on one tap.
+        /// </summary>
+        public static void Dotknij(ListView fLista, int fWiersz)
+        {
+            Wybierz(fLista, fWiersz);
+            typeof(ListView).GetMethod("OnItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fLista, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Taps the menu item captioned fTekst.
+        /// </summary>
+        public static void Menu(Menu fMenu, string fTekst)
+        {
+            fMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == fTekst).PerformClick();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Data.SQLite;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -34,12 +33,76 @@ namespace CyvoNo.Tests
             Assert.Equal(new[] { "Ustawienia zostały zaimportowane !" }, komunikaty);
             Assert.True(Okna.Znajdz<Button>(okno, "buttonZaloguj").Enabled);
             Assert.False(Wersja.CzyNowaBaza());
-            SQLiteCommand cmd = glob.bazalite.CreateCommand();
-            cmd.CommandText = "select count(*) from TOWARY";
-            Assert.Equal(16L, cmd.ExecuteScalar());
-            cmd.CommandText = "select KOMENTARZ from KOMENTARZE where ID_KO = 3";
-            Assert.Equal("Podać \"na ostro\"", cmd.ExecuteScalar());
+            Assert.Equal(16L, Baza.Sql("select count(*) from TOWARY"));
+            Assert.Equal("Podać \"na ostro\"", Baza.Sql("select KOMENTARZ from KOMENTARZE where ID_KO = 3"));
             okno.Dispose();
+        }
+
+        [Fact]
+        public void UstawieniaZapisaneSaOdczytanePoPonownymStarcie()
+        {
+            Okno_gl okno = Baza.Nowa();
+            okno.Show();
+            TextBox serwer = Okna.Znajdz<TextBox>(okno, "textBoxSerwer");
+
+            serwer.Text = "serwer.lokalny";
+            Assert.Equal(new[] { "Nieprawidłowy adres serwera !" }, Okna.Wykonaj(() => Okna.Klik(okno, "Zapisz")));
+            serwer.Text = "127.0.0.9";
+            Assert.Empty(Okna.Wykonaj(() => Okna.Klik(okno, "Zapisz")));
+            Okna.Znajdz<CheckBox>(okno, "checkBoxWifiOn").Checked = true;
+            Okna.Znajdz<CheckBox>(okno, "checkBoxBackToOrder").Checked = false;
+            Okna.Znajdz<CheckBox>(okno, "checkBoxShowHalls").Checked = false;
+            Okna.Znajdz<CheckBox>(okno, "checkBoxArticlesLikeOnPOS").Checked = true;
+            okno.Dispose();
+            Baza.Zamknij();
+
+            okno = new Okno_gl();
+            Assert.Equal("127.0.0.9", Okna.Znajdz<TextBox>(okno, "textBoxSerwer").Text);
+            Assert.True(Okna.Znajdz<CheckBox>(okno, "checkBoxWifiOn").Checked);
+            Assert.False(Okna.Znajdz<CheckBox>(okno, "checkBoxBackToOrder").Checked);
+            Assert.False(Okna.Znajdz<CheckBox>(okno, "checkBoxShowHalls").Checked);
+            Assert.True(Okna.Znajdz<CheckBox>(okno, "checkBoxArticlesLikeOnPOS").Checked);
+            okno.Dispose();
+        }
+
+        [Fact]
+        public void LogowanieHaslemIWylogowanie()
+        {
+            Okno_gl okno = Baza.Restauracja();
+            okno.Show();
+            TextBox haslo = Okna.Znajdz<TextBox>(okno, "textBoxHaslo");
+
+            haslo.Text = "9999";
+            Assert.Equal(new[] { "Nieprawidłowe hasło !" }, Okna.Wykonaj(() => Okna.Klik(okno, "Zaloguj")));
+
+            haslo.Text = "2222";
+            string kelner = null;
+            Okna.Wykonaj(() => Okna.Klik(okno, "Zaloguj"), rachunki =>
+            {
+                kelner = Okna.Znajdz<Label>(rachunki, "labelKelner").Text;
+                Okna.Klik(rachunki, "Wyloguj");
+            });
+
+            Assert.Equal("Kelner - Jan Kowalski", kelner);
+            Assert.Equal(0, Sesja.GetIdUz());
+            Assert.Equal("", haslo.Text);
+            okno.Dispose();
+        }
+
+        [Fact]
+        public void KartaWiFiJestWlaczanaIWylaczanaPoNazwie()
+        {
+            Baza.Restauracja().Dispose();
+
+            KonfiguracjaPolaczen.SetKartaWiFi("lo");
+            glob.ada = null;
+            Wifi.On();
+            Assert.Equal("lo", glob.ada.Name);
+            Wifi.Off();
+
+            // The stored card name survives a new session.
+            Sesja.Init();
+            Assert.Equal("lo", KonfiguracjaPolaczen.GetKartaWiFi());
         }
     }
 }
