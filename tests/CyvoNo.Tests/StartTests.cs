@@ -14,10 +14,33 @@ namespace CyvoNo.Tests
 
             Assert.True(File.Exists(Baza.Plik));
             Assert.Equal("1.33", Wersja.GetVerBase());
-            Assert.Equal("SOGA 1.33 z dnia 2013-02-25", Okna.Znajdz<Label>(okno, "labelWersja").Text);
+            Assert.Equal(Wersja.NazwaProgramu() + " 1.33 z dnia 2013-02-25", Okna.Znajdz<Label>(okno, "labelWersja").Text);
             // Nothing downloaded yet: no login.
             Assert.False(Okna.Znajdz<Button>(okno, "buttonZaloguj").Enabled);
             Assert.True(Okna.Znajdz<Label>(okno, "labelDane").Visible);
+            okno.Dispose();
+        }
+
+        [Fact]
+        public void BazaInnejWersjiJestUaktualnianaLubBlokujeProgram()
+        {
+            Baza.Restauracja().Dispose();
+            Baza.Sql("update PROGRAM set VER_BASE = '1.32'");
+            Baza.Zamknij();
+            Okno_gl okno = null;
+
+            Assert.Equal(new[] { "Uaktualniono lokalną bazę danych !" }, Okna.Wykonaj(() => okno = new Okno_gl()));
+            // After an upgrade the settings must be downloaded again.
+            Assert.False(Okna.Znajdz<Button>(okno, "buttonZaloguj").Enabled);
+            Assert.True(Okna.Znajdz<Button>(okno, "buttonPobierz").Enabled);
+            okno.Dispose();
+
+            Baza.Sql("update PROGRAM set VER_BASE = '1.40', DANE_AKTUALNE = 1");
+            Baza.Zamknij();
+            Assert.Equal(new[] { "Wersja bazy danych bonownika jest nowsza niż używana aplikacja ! Zamknij aplikację i zainstaluj jej nowszą wersję !" },
+                Okna.Wykonaj(() => okno = new Okno_gl()));
+            Assert.False(Okna.Znajdz<Button>(okno, "buttonZaloguj").Enabled);
+            Assert.False(Okna.Znajdz<Button>(okno, "buttonPobierz").Enabled);
             okno.Dispose();
         }
 
