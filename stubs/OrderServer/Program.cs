@@ -42,26 +42,14 @@ namespace OrderServer
             watek.Start();
         }
 
-        public void Stop()
-        {
-            listener.Stop();
-        }
-
         private void Nasluch()
         {
-            try
+            while (true)
             {
-                while (true)
-                {
-                    TcpClient klient = listener.AcceptTcpClient();
-                    Thread watek = new Thread(() => Obsluz(klient));
-                    watek.IsBackground = true;
-                    watek.Start();
-                }
-            }
-            catch (Exception)
-            {
-                // the listener was stopped
+                TcpClient klient = listener.AcceptTcpClient();
+                Thread watek = new Thread(() => Obsluz(klient));
+                watek.IsBackground = true;
+                watek.Start();
             }
         }
 
