@@ -115,6 +115,8 @@ namespace CyvoNo
             {
                 paidold = System.Convert.ToInt32(dr.GetInt64(0));
             }
+            dr.Dispose();
+            cm.Dispose();
 
 
             paidold++;
@@ -408,7 +410,11 @@ namespace CyvoNo
                         {
                             bit2.AddComment(dr3.GetString(0));
                         }
+                        dr3.Dispose();
+                        cm3.Dispose();
                     }
+                    dr2.Dispose();
+                    cm2.Dispose();
                 }
 
                 System.Data.SQLite.SQLiteCommand cm4 = glob.bazalite.CreateCommand();
@@ -426,6 +432,8 @@ namespace CyvoNo
                 {
                     bit.AddComment(dr4.GetString(0));
                 }
+                dr4.Dispose();
+                cm4.Dispose();
 
             }
 

@@ -64,8 +64,8 @@ namespace CyvoNo {
       SetName(fItem.Name);
       SetShortcut(fItem.Shortcut);
       SetPriorQuantity(fItem.PriorQuantity);
-      SetPriorQuantityBeforeOrder(fItem.PriorQuantityBeforeOrder);
       SetQuantity(fItem.Quantity);
+      SetPriorQuantityBeforeOrder(fItem.PriorQuantityBeforeOrder);
       SetVatCode(fItem.VatCode);
       SetVatP(fItem.VatP);
       SetUnitGrossPrice(fItem.UnitGrossPrice);

@@ -27,8 +27,7 @@ namespace CyvoNo
         }
 
         /// <summary>
-        /// Returns -1 when STATUS is NULL. The code reads without checking for a row, so an unknown
-        /// id_r is not handled.
+        /// Returns -1 when STATUS is NULL or the bill is unknown.
         /// </summary>
         public static int GetStatus(int id_r)
         {
@@ -37,8 +36,7 @@ namespace CyvoNo
             cmd.CommandText = "select STATUS from RACHUNKI where ID_R = @id_r";
             cmd.Parameters.AddWithValue("@id_r", id_r);
             SQLiteDataReader rdr = cmd.ExecuteReader();
-            rdr.Read();
-            if (rdr["STATUS"] != System.DBNull.Value)
+            if (rdr.Read() && rdr["STATUS"] != System.DBNull.Value)
                 rv = System.Convert.ToInt32(rdr["STATUS"]);
             rdr.Dispose();
             cmd.Dispose();
@@ -70,6 +68,7 @@ namespace CyvoNo
             cmd.CommandText = "delete from RACHUNKI where (ID_R = @id_r) and (ID_R not in (select ID_R from POZRACH))";
             cmd.Parameters.AddWithValue("@id_r", id_r);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
         }
 
         public static void ClearDeletedItems(int id_r)
@@ -80,6 +79,7 @@ namespace CyvoNo
             cmd.CommandText = "delete from POZRACH where (NR_POZ < 0) and (ID_R = @id_r)";
             cmd.Parameters.AddWithValue("@id_r", id_r);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
         }
 
         /// <summary>
@@ -91,6 +91,7 @@ namespace CyvoNo
             cmd.CommandText = "update POZRACH set ILOSC_POP = ILOSC where (ID_R = @id_r)";
             cmd.Parameters.AddWithValue("@id_r", id_r);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
         }
 
         public static void AlignPriorUnitGrossPrice(int id_r)
@@ -99,6 +100,7 @@ namespace CyvoNo
             cmd.CommandText = "update POZRACH set WART_JB_POP = WART_JB where (ID_R = @id_r)";
             cmd.Parameters.AddWithValue("@id_r", id_r);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
         }
 
         public static void SetShipmentStatus(int id_r, int status)
@@ -108,6 +110,7 @@ namespace CyvoNo
             cmd.Parameters.AddWithValue("@status", status);
             cmd.Parameters.AddWithValue("@id_r", id_r);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
         }
 
         /// <summary>
@@ -120,6 +123,7 @@ namespace CyvoNo
             cmd.Parameters.AddWithValue("@new_status", fNewStatus);
             cmd.Parameters.AddWithValue("@old_status", fOldStatus);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
         }
 
         /// <summary>
@@ -181,6 +185,7 @@ namespace CyvoNo
             cmd.Parameters.AddWithValue("@caly_nr", caly_nr);
             cmd.Parameters.AddWithValue("@id_r", ident_rach);
             cmd.ExecuteNonQuery();
+            cmd.Dispose();
         }
     }
 }

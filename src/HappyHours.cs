@@ -14,12 +14,13 @@ namespace CyvoNo
             Command.CommandText = "select POZIOM from HAPPY_HOURS where GODZ = @godz and DT = @dt";
             Command.Parameters.AddWithValue("@godz", System.DateTime.Now.Hour);
             Command.Parameters.AddWithValue("@dt", (int)System.DateTime.Today.DayOfWeek);
-            // The reader is not disposed here, so it stays open until collected.
             System.Data.SQLite.SQLiteDataReader Reader = Command.ExecuteReader();
             if (Reader.Read())
             {
                 result = Reader.GetInt32(0);
             }
+            Reader.Dispose();
+            Command.Dispose();
 
             return result;
         }

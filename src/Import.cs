@@ -82,57 +82,59 @@ namespace CyvoNo
             JsonObject jo3 = new JsonObject();
             jo3.Analysis(ref s2, JsonValue.JsonCodeType.jctNone);
 
-            // The delete and all inserts share this transaction. An exception before Commit leaves
-            // it uncommitted, so the old rows survive.
-            System.Data.SQLite.SQLiteTransaction Transakcja = glob.bazalite.BeginTransaction();
-            System.Data.SQLite.SQLiteCommand Komenda = glob.bazalite.CreateCommand();
-            Komenda.Transaction = Transakcja;
-            Komenda.Parameters.Clear();
-            // The table name is concatenated, so it must be one of the fixed names in Start.
-            Komenda.CommandText = "delete from " + tabela;
-            Komenda.ExecuteNonQuery();
-            string s_insert = "insert into " + tabela + " (";
-            string s_values = " values (";
-            JsonArray jh = (JsonArray)jo3.GetAsArray("naglowek");
-            for (int i = 0; i < jh.Size(); i++)
+            // The delete and all inserts share this transaction. An exception before Commit rolls
+            // it back when it is disposed, so the old rows survive.
+            using (System.Data.SQLite.SQLiteTransaction Transakcja = glob.bazalite.BeginTransaction())
             {
-                JsonStringValue js = (JsonStringValue)jh.GetValue(i);
-                if (i != 0)
-                {
-                    s_insert += ",";
-                    s_values += ",";
-                }
-                // Column names are quoted with doubled inner quotes, so any header text is a valid
-                // identifier.
-                s_insert += " \"" + js.GetValue().Replace("\"", "\"\"") + "\"";
-                s_values += " @p" + i;
-            }
-            s_insert += ")";
-            s_values += ")";
-
-            JsonArray jr = (JsonArray)jo3.GetAsArray("rekordy");
-            for (int i = 0; i < jr.Size(); i++)
-            {
+                System.Data.SQLite.SQLiteCommand Komenda = glob.bazalite.CreateCommand();
+                Komenda.Transaction = Transakcja;
                 Komenda.Parameters.Clear();
-                Komenda.CommandText = "";
-                Komenda.CommandText += s_insert;
-                Komenda.CommandText += s_values;
-                JsonArray ix = (JsonArray)jr.GetValue(i);
-                // Values bind by position to @p0..@pN. A row longer than the header gives unused
-                // parameters.
-                for (int j = 0; j < ix.Size(); j++)
-                {
-                    // Only strings and numbers are expected; a boolean or null value throws on the
-                    // cast.
-                    if (ix.GetValue(j).GetValueType() == JsonValue.JsonValueType.jvtString)
-                        Komenda.Parameters.AddWithValue("@p" + j, ((JsonStringValue)ix.GetValue(j)).GetValue());
-                    else
-                        Komenda.Parameters.AddWithValue("@p" + j, ((JsonNumberValue)ix.GetValue(j)).GetValue());
-                }
+                // The table name is concatenated, so it must be one of the fixed names in Start.
+                Komenda.CommandText = "delete from " + tabela;
                 Komenda.ExecuteNonQuery();
-            }
+                string s_insert = "insert into " + tabela + " (";
+                string s_values = " values (";
+                JsonArray jh = (JsonArray)jo3.GetAsArray("naglowek");
+                for (int i = 0; i < jh.Size(); i++)
+                {
+                    JsonStringValue js = (JsonStringValue)jh.GetValue(i);
+                    if (i != 0)
+                    {
+                        s_insert += ",";
+                        s_values += ",";
+                    }
+                    // Column names are quoted with doubled inner quotes, so any header text is a valid
+                    // identifier.
+                    s_insert += " \"" + js.GetValue().Replace("\"", "\"\"") + "\"";
+                    s_values += " @p" + i;
+                }
+                s_insert += ")";
+                s_values += ")";
 
-            Transakcja.Commit();
+                JsonArray jr = (JsonArray)jo3.GetAsArray("rekordy");
+                for (int i = 0; i < jr.Size(); i++)
+                {
+                    Komenda.Parameters.Clear();
+                    Komenda.CommandText = "";
+                    Komenda.CommandText += s_insert;
+                    Komenda.CommandText += s_values;
+                    JsonArray ix = (JsonArray)jr.GetValue(i);
+                    // Values bind by position to @p0..@pN. A row longer than the header gives unused
+                    // parameters.
+                    for (int j = 0; j < ix.Size(); j++)
+                    {
+                        // Only strings and numbers are expected; a boolean or null value throws on the
+                        // cast.
+                        if (ix.GetValue(j).GetValueType() == JsonValue.JsonValueType.jvtString)
+                            Komenda.Parameters.AddWithValue("@p" + j, ((JsonStringValue)ix.GetValue(j)).GetValue());
+                        else
+                            Komenda.Parameters.AddWithValue("@p" + j, ((JsonNumberValue)ix.GetValue(j)).GetValue());
+                    }
+                    Komenda.ExecuteNonQuery();
+                }
+
+                Transakcja.Commit();
+            }
 
             okno_gl.labelImport.Text = "";
             okno_gl.progressBar1.Value += 1;

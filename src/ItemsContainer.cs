@@ -137,8 +137,12 @@ namespace CyvoNo {
             fNewItem2.SetChangeableQuantity(0);
             fNewItem2.SetLevel(fReader2.GetInt32(2));
           }
+          fReader2.Dispose();
+          fCommand2.Dispose();
         }
       }
+      fReader.Dispose();
+      fCommand.Dispose();
       Recalculate();
       return fNewItem;
     }

@@ -246,9 +246,9 @@ namespace CyvoNo
 
             try
             {
-                // The point is swapped for a comma before conversion, so "3.5" parses as 3.5 only
-                // where the current culture uses a comma separator.
-                tstr = tstr.Replace(".", ",");
+                // The point is swapped for the current culture's decimal separator before
+                // conversion, so "3.5" parses as 3.5 whatever the culture.
+                tstr = tstr.Replace(".", System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                 variable = Convert.ToDouble(tstr);
             }
             catch
@@ -260,13 +260,14 @@ namespace CyvoNo
         {
             variable = false;
             string tstr = "";
-            // Reads up to the delimiter as well. The token must be exactly "true" or "false", with
-            // no surrounding spaces.
+            // Reads up to the delimiter as well. The token must be "true" or "false"; spaces and
+            // line breaks before the delimiter are dropped.
             while (fstr[index] != ',' && fstr[index] != '}' && fstr[index] != ']')
             {
                 tstr += fstr[index];
                 index++;
             }
+            tstr = tstr.Trim();
 
             if (tstr == "true")
                 variable = true;
@@ -286,8 +287,9 @@ namespace CyvoNo
         //change " to \"
         private string EncodeString(string fstr)
         {
-            // Only the double quote is escaped. Backslashes and control characters are written out
-            // unchanged.
+            // The backslash is escaped first, then the double quote. Control characters are
+            // written out unchanged.
+            fstr = fstr.Replace("\\", "\\\\");
             if (fstr.IndexOf("\"") >= 0)
             {
                 fstr = fstr.Replace("\"", "\\\"");
@@ -295,14 +297,14 @@ namespace CyvoNo
             return fstr;
         }
 
-        //change of \" to "
+        //change of \" to " and of the other JSON escapes
         private string DecodeString(string fstr)
         {
-            // Reverses EncodeString only, turning backslash-quote into a quote. Other escapes such
-            // as \n or \\ are kept literally.
-            if (fstr.IndexOf("\\\"") >= 0)
+            // Reverses EncodeString and the other standard escapes such as \n, \\ or \u0105, in
+            // one pass.
+            if (fstr.IndexOf("\\") >= 0)
             {
-                fstr = fstr.Replace("\\\"", "\"");
+                fstr = System.Text.RegularExpressions.Regex.Unescape(fstr);
             }
             return fstr;
         }

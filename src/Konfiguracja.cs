@@ -55,27 +55,30 @@ namespace CyvoNo
 
         public static void Save()
         {
-            SQLiteTransaction st = glob.bazalite.BeginTransaction();
-            SQLiteCommand cmd = glob.bazalite.CreateCommand();
-            cmd.Transaction = st;
+            // Disposing the transaction rolls it back when the update throws before Commit.
+            using (SQLiteTransaction st = glob.bazalite.BeginTransaction())
+            {
+                SQLiteCommand cmd = glob.bazalite.CreateCommand();
+                cmd.Transaction = st;
 
-            // The update has no WHERE clause, so every row in USTAWIENIA receives the same values.
-            cmd.CommandText = "update USTAWIENIA";
-            cmd.CommandText += " set HOTEL = @hotel";
-            cmd.CommandText += ", WIFI_ON = @wifi_on";
-            cmd.CommandText += ", POWROT_DO_ZAMOW = @powrot_do_zamow";
-            cmd.CommandText += ", SALE_STOLY = @sale_stoly";
-            cmd.CommandText += ", LISTA_ART_JAK_POS = @lista_art_jak_pos";
+                // The update has no WHERE clause, so every row in USTAWIENIA receives the same values.
+                cmd.CommandText = "update USTAWIENIA";
+                cmd.CommandText += " set HOTEL = @hotel";
+                cmd.CommandText += ", WIFI_ON = @wifi_on";
+                cmd.CommandText += ", POWROT_DO_ZAMOW = @powrot_do_zamow";
+                cmd.CommandText += ", SALE_STOLY = @sale_stoly";
+                cmd.CommandText += ", LISTA_ART_JAK_POS = @lista_art_jak_pos";
 
-            cmd.Parameters.AddWithValue("@hotel", Convert.ToInt32(HotelApp));
-            cmd.Parameters.AddWithValue("@wifi_on", Convert.ToInt32(WifiOn));
-            cmd.Parameters.AddWithValue("@powrot_do_zamow", Convert.ToInt32(BackToOrder));
-            cmd.Parameters.AddWithValue("@sale_stoly", Convert.ToInt32(ShowHalls));
-            cmd.Parameters.AddWithValue("@lista_art_jak_pos", Convert.ToInt32(ArticlesLikeOnPOS));
+                cmd.Parameters.AddWithValue("@hotel", Convert.ToInt32(HotelApp));
+                cmd.Parameters.AddWithValue("@wifi_on", Convert.ToInt32(WifiOn));
+                cmd.Parameters.AddWithValue("@powrot_do_zamow", Convert.ToInt32(BackToOrder));
+                cmd.Parameters.AddWithValue("@sale_stoly", Convert.ToInt32(ShowHalls));
+                cmd.Parameters.AddWithValue("@lista_art_jak_pos", Convert.ToInt32(ArticlesLikeOnPOS));
 
-            cmd.ExecuteNonQuery();
-            st.Commit();
-            cmd.Dispose();
+                cmd.ExecuteNonQuery();
+                st.Commit();
+                cmd.Dispose();
+            }
         }
 
         public static bool GetHotelApp()

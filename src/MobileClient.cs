@@ -32,8 +32,10 @@ namespace CyvoNo
 
             SQLiteDataReader rdr = cmd.ExecuteReader();
             rdr.Read();
+            bool rv = rdr.GetInt32(0) > 0;
+            rdr.Close();
 
-            return (rdr.GetInt32(0) > 0);
+            return rv;
         }
 
         /// <summary>
@@ -98,6 +100,7 @@ namespace CyvoNo
                 {
                     items_comments.AddValue(new JsonStringValue(System.Convert.ToString(rdr_poz_comments["UWAGI_POZ"])));
                 }
+                rdr_poz_comments.Close();
                 item.AddPair(new JsonPair("komentarze", items_comments));
 
                 items.AddValue(item);
@@ -161,13 +164,16 @@ namespace CyvoNo
                         {
                             items_comments_mod.AddValue(new JsonStringValue(System.Convert.ToString(rdr_poz_comments_mod["UWAGI_POZ"])));
                         }
+                        rdr_poz_comments_mod.Close();
                         item_mod.AddPair(new JsonPair("komentarze", items_comments_mod));
                         
                         items_mod.AddValue(item_mod);
                     }
+                    rdr_poz_mod.Close();
                     item.AddPair(new JsonPair("pozycje", items_mod));
                 }
             }
+            rdr_poz.Close();
             bill.AddPair(new JsonPair("pozycje", items));
         }
 
@@ -243,14 +249,18 @@ namespace CyvoNo
 
                     // The end marker can be split across two reads, so the whole accumulated text
                     // is searched after each chunk, not just the chunk that was last received. The
-                    // loop ends only when the marker arrives or the socket throws.
+                    // loop ends when the marker arrives or the socket throws; a connection closed
+                    // before the marker counts as a socket failure.
+                    Decoder decoder = Encoding.UTF8.GetDecoder();
                     while (str_out.IndexOf("\nEOT:\n") == -1)
                     {
                         // Each read takes at most 4096 bytes, and only the first count bytes are
-                        // decoded. A multi-byte UTF-8 character split across two reads is decoded
-                        // separately in each half.
+                        // decoded. The decoder keeps the first half of a multi-byte UTF-8
+                        // character split across two reads until the rest arrives.
                         byte[] received = new byte[4096];
                         int count = socket.Receive(received);
+                        if (count == 0)
+                            throw new SocketException((int)SocketError.ConnectionReset);
                         
                         // The control thread started after the send is stopped as soon as any data
                         // comes back.
@@ -258,7 +268,8 @@ namespace CyvoNo
                                                
                         received.ToString();
                         
-                        str_out += Encoding.UTF8.GetString(received, 0, count);
+                        char[] chars = new char[decoder.GetCharCount(received, 0, count)];
+                        str_out += new string(chars, 0, decoder.GetChars(received, 0, count, chars, 0));
                     }
                 }
                 catch (SocketException ex)
@@ -314,7 +325,8 @@ namespace CyvoNo
                         do
                         {
                             // Each of the three queues has its own try block, so an exception in
-                            // one queue shows a warning and the later queues are still sent.
+                            // one queue shows a warning and fails the result, and the later queues
+                            // are still sent.
                             try
                             {
                                 SQLiteCommand cmd = glob.bazalite.CreateCommand();
@@ -391,10 +403,12 @@ namespace CyvoNo
                                         ok = false;
                                     }
                                 }
+                                rdr.Close();
                             }
                             catch (Exception ex)
                             {
                                 Mess.DoWarning("Nastąpił problem z przeniesieniem rachunku !");
+                                ok = false;
                             }
 
                             /// obsługa wymagań: wysyłki rachunków
@@ -433,8 +447,10 @@ namespace CyvoNo
                                     bill.AddPair(new JsonPair("ID_ST", new JsonNumberValue(System.Convert.ToInt32(rdr["ID_ST"]))));
                                     bill.AddPair(new JsonPair("POZ_ST", new JsonNumberValue(System.Convert.ToInt32(rdr["POZ_ST"]))));
                                     bill.AddPair(new JsonPair("PROBNY", new JsonNumberValue(System.Convert.ToInt32(rdr["PROBNY"]))));
-                                    bill.AddPair(new JsonPair("ROZNICA_IL", new JsonNumberValue(System.Convert.ToDecimal(rdr1["IL_POP"]))));
-                                    bill.AddPair(new JsonPair("ROZNICA_WART", new JsonNumberValue(System.Convert.ToDecimal(rdr1["WART_POP"]))));
+                                    // A bill with no line rows has no sums, sent as 0.
+                                    bill.AddPair(new JsonPair("ROZNICA_IL", new JsonNumberValue(rdr1.IsDBNull(0) ? 0 : System.Convert.ToDecimal(rdr1["IL_POP"]))));
+                                    bill.AddPair(new JsonPair("ROZNICA_WART", new JsonNumberValue(rdr1.IsDBNull(1) ? 0 : System.Convert.ToDecimal(rdr1["WART_POP"]))));
+                                    rdr1.Close();
                                     bill.AddPair(new JsonPair("ID_UZ", new JsonNumberValue(Sesja.GetIdUz())));
                                     bill.AddPair(new JsonPair("KOMP", new JsonStringValue(Sesja.GetKomp())));
                                     bill.AddPair(new JsonPair("IL_OSOB", new JsonNumberValue(2)));
@@ -494,10 +510,12 @@ namespace CyvoNo
                                         ok = false;
                                     }
                                 }
+                                rdr.Close();
                             }
                             catch (Exception ex)
                             {
                                 Mess.DoWarning("Nastąpił problem z wysłaniem rachunku !");
+                                ok = false;
                             }
 
                             /// obsługa wymagań: wysyłki podziału rachunków
@@ -577,10 +595,12 @@ namespace CyvoNo
                                         ok = false;
                                     }
                                 }
+                                rdr.Close();
                             }
                             catch (Exception ex)
                             {
                                 Mess.DoWarning("Nastąpił problem z podziałem rachunku !");
+                                ok = false;
                             }
                         }
                         while (false);

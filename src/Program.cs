@@ -8,7 +8,7 @@ namespace CyvoNo
         /// <summary>
         /// The main entry point for the application.
         /// </summary>
-        [MTAThread()]
+        [STAThread()]
         static void Main()
         {
             // Okno_gl is the main window. The application runs until it closes.

@@ -446,6 +446,7 @@ namespace CyvoNo
             SQLiteDataReader readerx = command.ExecuteReader();
             readerx.Read();
             labelKelner.Text = readerx.GetString(0) + " - " + readerx.GetString(1);
+            readerx.Close();
             // The shift summary menu item is enabled only when POS_0036 is granted.
             itemSummary.Enabled = Convert.ToBoolean(Uprawnienia.Get("POS_0036"));
 		}
@@ -500,6 +501,8 @@ namespace CyvoNo
                 // GetBillId reads it by index 4, so the order of this array must not change.
                 listView1.Items.Add(new ListViewItem(new string[] { val1, "-", val2,  status_str, val3 }));
             }
+            readerx.Close();
+            command.Dispose();
         }
 
         private void buttonNewBill_Click(object sender, System.EventArgs e)
@@ -524,12 +527,12 @@ namespace CyvoNo
 			    r.textBox1.Text = "";
 			    r.textBox1.Focus();
 			    if (r.ShowDialog() == DialogResult.OK)
-				    table_no = Convert.ToInt32(r.textBox1.Text);
+				    int.TryParse(r.textBox1.Text, out table_no);
 			    r.button_przecinek.Enabled = true;
 			    r.Dispose();
             }
-            // 0 means the dialog was cancelled. A number with no matching table gives an id of 0
-            // and a warning.
+            // 0 means the dialog was cancelled or the text was no table number. A number with no
+            // matching table gives an id of 0 and a warning.
             if (table_no > 0)
             {
                 int table_id = Tables.GetTableId(table_no);
@@ -758,7 +761,7 @@ namespace CyvoNo
 			                r.textBox1.Text = "";
 			                r.textBox1.Focus();
 			                if (r.ShowDialog() == DialogResult.OK)
-				                table_no = Convert.ToInt32(r.textBox1.Text);
+				                int.TryParse(r.textBox1.Text, out table_no);
 			                r.button_przecinek.Enabled = true;
 			                r.Dispose();
                         }

@@ -33,7 +33,7 @@ namespace CyvoNo
         }
 
         /// <summary>
-        /// Reverse of GetTableId with the same 0 result for a NULL column.
+        /// Reverse of GetTableId with the same 0 result for an unknown id or a NULL column.
         /// </summary>
         public static int GetTableNo(int fTableId)
         {
@@ -43,9 +43,8 @@ namespace CyvoNo
             Komenda.CommandText = "select NR_ST from STOLY where ID_ST = @id_st";
             Komenda.Parameters.AddWithValue("@id_st", fTableId);
             SQLiteDataReader Czytnik = Komenda.ExecuteReader();
-            Czytnik.Read();
 
-            if (!Czytnik.IsDBNull(0))
+            if (Czytnik.Read() && !Czytnik.IsDBNull(0))
             {
                 result = Czytnik.GetInt32(0);
             }

@@ -31,8 +31,8 @@ namespace CyvoNo
             Komenda.CommandText = "select UPR from BLOKADA_FORMY where (ID_UZ = @id_uz) and (ID_FO = @id_fo)";
             Komenda.Parameters.AddWithValue("@id_uz", fUserId);
             Komenda.Parameters.AddWithValue("@id_fo", fForm);
-            SQLiteDataReader Czytnik = Komenda.ExecuteReader();
-            if (Czytnik.Read()) return Czytnik.GetInt32(0);
+            using (SQLiteDataReader Czytnik = Komenda.ExecuteReader())
+                if (Czytnik.Read()) return Czytnik.GetInt32(0);
             return 0;
         }
 
@@ -50,8 +50,8 @@ namespace CyvoNo
             Komenda.CommandText = "select UPR from BLOKADA where (ID_UZ = @id_uz) and (OPER = @oper)";
             Komenda.Parameters.AddWithValue("@id_uz", fUserId);
             Komenda.Parameters.AddWithValue("@oper", fOper);
-            SQLiteDataReader Czytnik = Komenda.ExecuteReader();
-            if (Czytnik.Read()) return Czytnik.GetInt32(0);
+            using (SQLiteDataReader Czytnik = Komenda.ExecuteReader())
+                if (Czytnik.Read()) return Czytnik.GetInt32(0);
             return 0;
         }
 

@@ -404,6 +404,7 @@ namespace CyvoNo
                 // as false.
                 dane_aktualne = rdr.GetInt32(0) == 1;
                 nowa_baza = rdr.GetInt32(1) == 1;
+                rdr.Close();
 
                 // Ordinal string comparison, so versions order correctly only while they keep the
                 // same digit layout: "1.33" vs "1.32" works, but "1.100" would sort before "1.33".

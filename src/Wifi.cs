@@ -12,7 +12,8 @@ namespace CyvoNo
 {
     /// <summary>
     /// Handles wireless card power through coredll device-power calls and the single TCP socket to
-    /// the ordering server. The socket is shared as a static and is replaced on every Connect.
+    /// the ordering server. The socket is shared as a static and is replaced on every Connect but
+    /// a test-only one, which uses its own.
     /// </summary>
     class Wifi
     {
@@ -60,6 +61,7 @@ namespace CyvoNo
             RegistryKey rg = Registry.LocalMachine;
             RegistryKey root = rg.OpenSubKey("System\\CurrentControlSet\\Control\\Power\\State\\Suspend");
             string[] a = root.GetSubKeyNames();
+            root.Close();
             return a.GetValue(0).ToString();
         }
 
@@ -136,7 +138,13 @@ namespace CyvoNo
             bool bNoSoker = false;
             IPAddress address = IPAddress.Parse(KonfiguracjaPolaczen.GetSerwerMobile());
             IPEndPoint endPoint1 = new IPEndPoint(address, 2924);
-            socket1 = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            if (!test_only)
+            {
+                if (socket1 != null)
+                    socket1.Close();
+                socket1 = socket;
+            }
             
             if (!silent)
                 On();
@@ -147,7 +155,7 @@ namespace CyvoNo
                 {
                     try
                     {
-                        socket1.Connect(endPoint1);
+                        socket.Connect(endPoint1);
                         i = timeout;
                     }
                     catch (SocketException ex)
@@ -192,12 +200,12 @@ namespace CyvoNo
             // leaves no open link behind.
             if (test_only)
             {
-                socket1.Close();
+                socket.Close();
                 return;
             }
 
             // bNoSoker stops a second warning when a more specific one has already been shown.
-            if (!socket1.Connected)
+            if (!socket.Connected)
                 if (!silent)
                     if (!bNoSoker)
                         Mess.DoWarning("Błąd połączenia z serwerem !");

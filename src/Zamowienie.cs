@@ -574,8 +574,8 @@ namespace CyvoNo
 							if(art!=null) 
 							{
 								art.SetQuantity(quantity);
-								// Entering 0 marks the quantity with 2 instead of 1, so the next
-								// change through this button is allowed only with POS_0016.
+								// Entering 0 marks the quantity with 2 instead of 1: the line still
+								// needs a value (HasNotValuedItems), as a newly added weighed one.
 								art.SetChangeableQuantity(quantity>0 ? 1 : 2);
 								this.RefreshGrid();
 							}
@@ -612,8 +612,8 @@ namespace CyvoNo
 						if(rabil.ShowDialog() == DialogResult.OK) 
 						{
 							art.SetUnitGrossPrice(rabil.GetWartosc());
-							// A zero price entered without POS_0017 marks the price with 2, so the
-							// next change through this button is allowed only with POS_0017.
+							// A zero price entered without POS_0017 marks the price with 2: the
+							// line still needs a value (HasNotValuedItems), as a new open-price one.
 							if( rabil.GetWartosc() > 0 || Uprawnienia.Get("POS_0017") )
 								art.SetChangeablePrice(1);
 							else

@@ -118,7 +118,7 @@ namespace OrderServer
 
         private static string Tekst(string fTekst)
         {
-            return "\"" + fTekst.Replace("\"", "\\\"") + "\"";
+            return "\"" + fTekst.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
         /// <summary>

@@ -60,6 +60,12 @@ namespace CyvoNo.Tests
                 Okna.Klik(rabil, "OK");
             });
             Assert.Equal(new[] { "Podaj prawidłową wartość !", "Nie ma takiego stolika !" }, komunikaty);
+            // A number with a fraction, typed on the keyboard, opens no order.
+            Assert.Empty(Okna.Wykonaj(() => Okna.Klik(rachunki, "Nowy"), rabil =>
+            {
+                ((Rabil)rabil).textBox1.Text = "3,5";
+                Okna.Klik(rabil, "OK");
+            }));
 
             string stolik = null;
             Okna.Wykonaj(() => Okna.Klik(rachunki, "Nowy"), rabil =>
@@ -184,6 +190,12 @@ namespace CyvoNo.Tests
             });
 
             Okna.Wybierz(lista, 0);
+            Assert.Empty(Okna.Wykonaj(() => Okna.Menu(lista.ContextMenu, "Przenieś"), rabil =>
+            {
+                ((Rabil)rabil).textBox1.Text = "10,5";
+                Okna.Klik(rabil, "OK");
+            }));
+            Assert.Equal("1(11)", lista.Items[0].Text);
             Okna.Wykonaj(() => Okna.Menu(lista.ContextMenu, "Przenieś"), rabil =>
             {
                 Okna.Klik(rabil, "1");

@@ -1,4 +1,9 @@
+using System.Globalization;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -51,14 +56,66 @@ namespace CyvoNo.Tests
             Okno_gl okno = Baza.Nowa();
             okno.Show();
 
+            // On a system whose numbers have a decimal point.
+            CultureInfo kultura = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             var komunikaty = Okna.Wykonaj(() => Okna.Klik(okno, "Pobierz ustawienia"));
+            Thread.CurrentThread.CurrentCulture = kultura;
 
             Assert.Equal(new[] { "Ustawienia zostały zaimportowane !" }, komunikaty);
+            Assert.Equal(8.5, System.Convert.ToDouble(Baza.Sql("select CENA_SP_B_1 from TOWARY where ID_TW = 1")));
             Assert.True(Okna.Znajdz<Button>(okno, "buttonZaloguj").Enabled);
             Assert.False(Wersja.CzyNowaBaza());
             Assert.Equal(16L, Baza.Sql("select count(*) from TOWARY"));
             Assert.Equal("Podać \"na ostro\"", Baza.Sql("select KOMENTARZ from KOMENTARZE where ID_KO = 3"));
             okno.Dispose();
+        }
+
+        [Fact]
+        public void PobranieUstawienPrzerwanePrzezSerwerZostawiaDotychczasowe()
+        {
+            Okno_gl okno = Baza.Restauracja();
+            okno.Show();
+            // A server on another address of this machine that reads the request and hangs up.
+            TcpListener serwer = new TcpListener(IPAddress.Parse("127.0.0.2"), 2924);
+            serwer.Start();
+            new Thread(() =>
+            {
+                using (TcpClient klient = serwer.AcceptTcpClient())
+                {
+                    byte[] bufor = new byte[4096];
+                    string zadanie = "";
+                    while (!zadanie.Contains("\nEOT:\n"))
+                        zadanie += Encoding.UTF8.GetString(bufor, 0, klient.GetStream().Read(bufor, 0, bufor.Length));
+                }
+            }).Start();
+            KonfiguracjaPolaczen.SetSerwerMobile("127.0.0.2");
+
+            var komunikaty = Okna.Wykonaj(() => Okna.Klik(okno, "Pobierz ustawienia"));
+            serwer.Stop();
+
+            Assert.Equal(new[] { "Wystąpił błąd podczas importu danych !" }, komunikaty);
+            Assert.Equal(2L, Baza.Sql("select count(*) from SALE"));
+            okno.Dispose();
+        }
+
+        [Fact]
+        public void KomunikatyJsonZeZnakamiSpecjalnymi()
+        {
+            string odpowiedz = "{\n  \"TEKST\": \"C:\\\\dane\\n\\u0105\",\n  \"OK\": true\n}";
+            JsonObject jo = new JsonObject();
+            Assert.True(jo.Analysis(ref odpowiedz, JsonValue.JsonCodeType.jctNone));
+            Assert.Equal("C:\\dane\ną", jo.GetAsString("TEKST"));
+            Assert.True(jo.GetAsBoolean("OK"));
+
+            // A comment that ends with a backslash goes out and comes back whole.
+            JsonObject komentarz = new JsonObject();
+            komentarz.AddPair(new JsonPair("UWAGI", new JsonStringValue("bez \"ostrego\" \\")));
+            string tekst = "";
+            komentarz.Synthesis(ref tekst, JsonValue.JsonCodeType.jctNone);
+            JsonObject odczyt = new JsonObject();
+            odczyt.Analysis(ref tekst, JsonValue.JsonCodeType.jctNone);
+            Assert.Equal("bez \"ostrego\" \\", odczyt.GetAsString("UWAGI"));
         }
 
         [Fact]
@@ -126,6 +183,12 @@ namespace CyvoNo.Tests
             // The stored card name survives a new session.
             Sesja.Init();
             Assert.Equal("lo", KonfiguracjaPolaczen.GetKartaWiFi());
+
+            // A link check in the background leaves the terminal's own connection open.
+            Wifi.Connect(15, false, false);
+            Wifi.Connect(0, true, true);
+            Assert.Contains("naglowek", MobileClient.Sender("{\"Import\":{\"Tabela\":\"SALE\"}}"));
+            Wifi.Disconnect();
         }
     }
 }
