@@ -57,10 +57,9 @@ namespace CyvoNo.Tests
             okno.Show();
 
             // On a system whose numbers have a decimal point.
-            CultureInfo kultura = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             var komunikaty = Okna.Wykonaj(() => Okna.Klik(okno, "Pobierz ustawienia"));
-            Thread.CurrentThread.CurrentCulture = kultura;
+            CultureInfo.DefaultThreadCurrentCulture = null;
 
             Assert.Equal(new[] { "Ustawienia zostały zaimportowane !" }, komunikaty);
             Assert.Equal(8.5, System.Convert.ToDouble(Baza.Sql("select CENA_SP_B_1 from TOWARY where ID_TW = 1")));
