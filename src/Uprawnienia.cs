@@ -27,12 +27,14 @@ namespace CyvoNo
         /// </summary>
         public static int GetForPayform(int fUserId, int fForm)
         {
-            SQLiteCommand Komenda = glob.bazalite.CreateCommand();
-            Komenda.CommandText = "select UPR from BLOKADA_FORMY where (ID_UZ = @id_uz) and (ID_FO = @id_fo)";
-            Komenda.Parameters.AddWithValue("@id_uz", fUserId);
-            Komenda.Parameters.AddWithValue("@id_fo", fForm);
-            using (SQLiteDataReader Czytnik = Komenda.ExecuteReader())
-                if (Czytnik.Read()) return Czytnik.GetInt32(0);
+            using (SQLiteCommand Komenda = glob.bazalite.CreateCommand())
+            {
+                Komenda.CommandText = "select UPR from BLOKADA_FORMY where (ID_UZ = @id_uz) and (ID_FO = @id_fo)";
+                Komenda.Parameters.AddWithValue("@id_uz", fUserId);
+                Komenda.Parameters.AddWithValue("@id_fo", fForm);
+                using (SQLiteDataReader Czytnik = Komenda.ExecuteReader())
+                    if (Czytnik.Read()) return Czytnik.GetInt32(0);
+            }
             return 0;
         }
 
@@ -46,12 +48,14 @@ namespace CyvoNo
         /// </summary>
         public static int Get(int fUserId, string fOper)
         {
-            SQLiteCommand Komenda = glob.bazalite.CreateCommand();
-            Komenda.CommandText = "select UPR from BLOKADA where (ID_UZ = @id_uz) and (OPER = @oper)";
-            Komenda.Parameters.AddWithValue("@id_uz", fUserId);
-            Komenda.Parameters.AddWithValue("@oper", fOper);
-            using (SQLiteDataReader Czytnik = Komenda.ExecuteReader())
-                if (Czytnik.Read()) return Czytnik.GetInt32(0);
+            using (SQLiteCommand Komenda = glob.bazalite.CreateCommand())
+            {
+                Komenda.CommandText = "select UPR from BLOKADA where (ID_UZ = @id_uz) and (OPER = @oper)";
+                Komenda.Parameters.AddWithValue("@id_uz", fUserId);
+                Komenda.Parameters.AddWithValue("@oper", fOper);
+                using (SQLiteDataReader Czytnik = Komenda.ExecuteReader())
+                    if (Czytnik.Read()) return Czytnik.GetInt32(0);
+            }
             return 0;
         }
 
