@@ -185,7 +185,7 @@ namespace CyvoNo
                 // belongs to.
                 for (int i = 0; i < bi.Count; i++)
                 {
-                    BillItem bit = (BillItem)bi[i];
+                    BillItem bit = bi[i];
                     
                     cm = glob.bazalite.CreateCommand();
                     cm.CommandText = "insert into POZRACH (ID_R, NR_POZ, NR_POZ_KOR, DOD, POZIOM, ID_TW, ID_TW_POP, ILOSC, WART_JN, KOD_VAT, WART_JB, VAT_P, UPUST_P, WART_NU, WART_BU, WART_VU, UWAGI_POZ, UPUST_KW, ZN_WAGA, ZN_CENA, PRIORYTET, ILOSC_POP, WART_JB_POP)";
@@ -254,7 +254,7 @@ namespace CyvoNo
 
                     for (int j = 0; j < bit.GetItems().Count; j++)
                     {
-                        BillItem bit2 = (BillItem)bit.GetItems()[j];
+                        BillItem bit2 = bit.GetItems()[j];
 
                         cm = glob.bazalite.CreateCommand();
                         cm.CommandText = "insert into POZRACH (ID_R, NR_POZ, NR_POZ_KOR, DOD, POZIOM, ID_TW, ID_TW_POP, ILOSC, WART_JN, KOD_VAT, WART_JB, VAT_P, UPUST_P, WART_NU, WART_BU, WART_VU, UWAGI_POZ, UPUST_KW, ZN_WAGA, ZN_CENA, PRIORYTET, ILOSC_POP, WART_JB_POP)";
@@ -336,7 +336,7 @@ namespace CyvoNo
             {
                 // Each item is added to the list before its fields are set. The list holds a
                 // reference to the item, so later setters still affect the entry in the list.
-                BillItem bit = new BillItem((ItemsContainer)this, 1);
+                BillItem bit = new BillItem(this, 1);
                 bi.Add(bit);
                 bit.SetNo(System.Convert.ToInt32(dr["NR_POZ"]));
                 bit.SetAdditional(System.Convert.ToInt32(dr["DOD"]));
@@ -373,7 +373,7 @@ namespace CyvoNo
                     System.Data.SQLite.SQLiteDataReader dr2 = cm2.ExecuteReader();
                     while (dr2.Read())
                     {
-                        BillItem bit2 = new BillItem((ItemsContainer)bit, 1);
+                        BillItem bit2 = new BillItem(bit, 1);
                         bit.GetItems().Add(bit2);
                         bit2.SetNo(System.Convert.ToInt32(dr2["NR_POZ_KOR"]));
                         bit2.SetAdditional(System.Convert.ToInt32(dr2["DOD"]));
@@ -450,7 +450,7 @@ namespace CyvoNo
             {
                 // The value 2 in either changeable flag marks an item that still needs a value
                 // entered. One such item is enough to make the result true.
-                had = had || ((BillItem)bi[i]).GetChangeableQuantity() == 2 || ((BillItem)bi[i]).GetChangeablePrice() == 2;
+                had = had || bi[i].GetChangeableQuantity() == 2 || bi[i].GetChangeablePrice() == 2;
             }
             return had;
         }
@@ -465,9 +465,9 @@ namespace CyvoNo
             fItem.SetQuantity(0);
             for (int i = 0; i < bi.Count; i++)
             {
-                if (((BillItem)bi[i]).GetNo() > fItem.GetNo())
+                if (bi[i].GetNo() > fItem.GetNo())
                 {
-                    ((BillItem)bi[i]).SetNo(((BillItem)bi[i]).GetNo() - 1);
+                    bi[i].SetNo(bi[i].GetNo() - 1);
                 }
             }
             // The item is marked only after the renumbering loop has run, because that loop
@@ -481,7 +481,7 @@ namespace CyvoNo
             for (int i = 0; i < bi.Count; i++)
             {
                 // A negative number marks an item removed by DeleteItem.
-                if (((BillItem)bi[i]).GetNo() < 0)
+                if (bi[i].GetNo() < 0)
                 {
                     bi.RemoveAt(i);
                     // After RemoveAt the next item moves into slot i. Stepping back keeps that
@@ -501,7 +501,7 @@ namespace CyvoNo
         {
             for (int i = 0; i < bi.Count; i++)
             {
-                ((BillItem)bi[i]).AlignPriorQuantity();
+                bi[i].AlignPriorQuantity();
             }
         }
 
@@ -509,7 +509,7 @@ namespace CyvoNo
         {
             for (int i = 0; i < bi.Count; i++)
             {
-                ((BillItem)bi[i]).AlignPriorQuantityIfGreater();
+                bi[i].AlignPriorQuantityIfGreater();
             }
         }
 
@@ -517,20 +517,20 @@ namespace CyvoNo
         {
             // Totals are cleared first, because Recalculate rebuilds them from scratch on every
             // call.
-            Net = (decimal)0;
-            Vat = (decimal)0;
-            Gross = (decimal)0;
-            GrossBeforeDiscount = (decimal)0;
+            Net = 0;
+            Vat = 0;
+            Gross = 0;
+            GrossBeforeDiscount = 0;
             for (int i = 0; i < bi.Count; i++)
             {
                 // Items marked as deleted, which have a negative number, are left out of the
                 // totals.
-                if (((BillItem)bi[i]).GetNo() >= 0)
+                if (bi[i].GetNo() >= 0)
                 {
-                    Net += ((BillItem)bi[i]).GetNet();
-                    Vat += ((BillItem)bi[i]).GetVat();
-                    Gross += ((BillItem)bi[i]).GetGross();
-                    GrossBeforeDiscount += ((BillItem)bi[i]).GetGrossBeforeDiscount();
+                    Net += bi[i].GetNet();
+                    Vat += bi[i].GetVat();
+                    Gross += bi[i].GetGross();
+                    GrossBeforeDiscount += bi[i].GetGrossBeforeDiscount();
                 }
             }
         }
@@ -545,22 +545,22 @@ namespace CyvoNo
             int i = 0;
             for (int b = 0; b < bi.Count; b++)
             {
-                if (((BillItem)bi[b]).GetArtType() == "A")
+                if (bi[b].GetArtType() == "A")
                 {
-                    if (((BillItem)bi[b]).GetQuantity() != ((BillItem)bi[b]).GetPriorQuantity() || ((BillItem)bi[b]).GetUnitGrossPrice() != ((BillItem)bi[b]).GetPriorUnitGrossPrice())
+                    if (bi[b].GetQuantity() != bi[b].GetPriorQuantity() || bi[b].GetUnitGrossPrice() != bi[b].GetPriorUnitGrossPrice())
                     {
                         i++;
                     }
                 }
                 else
                 {
-                    if (((BillItem)bi[b]).GetQuantity() != ((BillItem)bi[b]).GetPriorQuantity())
+                    if (bi[b].GetQuantity() != bi[b].GetPriorQuantity())
                     {
                         i++;
                     }
-                    for (int p = 0; p < ((BillItem)bi[b]).GetItems().Count; p++)
+                    for (int p = 0; p < bi[b].GetItems().Count; p++)
                     {
-                        if (((BillItem)bi[b]).GetItems()[p].GetUnitGrossPrice() != ((BillItem)bi[b]).GetItems()[p].GetPriorUnitGrossPrice())
+                        if (bi[b].GetItems()[p].GetUnitGrossPrice() != bi[b].GetItems()[p].GetPriorUnitGrossPrice())
                         {
                             i++;
                         }
@@ -578,7 +578,7 @@ namespace CyvoNo
         {
             for (int i = 0; i < bi.Count; i++)
             {
-                ((BillItem)bi[i]).SetNo2(((BillItem)bi[i]).GetNo());
+                bi[i].SetNo2(bi[i].GetNo());
             }
         }
 

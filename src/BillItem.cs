@@ -370,13 +370,13 @@ namespace CyvoNo {
           if (bi[i].GetNo() >= 0) {
             UnitNetPrice += bi[i].GetNet();
             UnitGrossPrice += bi[i].GetGross();
-            GrossBeforeDiscount += (decimal)((double)bi[i].GetQuantity() * (double)bi[i].GetUnitGrossPrice());
+            GrossBeforeDiscount += (decimal)(bi[i].GetQuantity() * (double)bi[i].GetUnitGrossPrice());
           }
         }
-        Gross = (decimal)((double)Quantity * (double)UnitGrossPrice);
-        Net = (decimal)((double)Quantity * (double)UnitNetPrice);
+        Gross = (decimal)(Quantity * (double)UnitGrossPrice);
+        Net = (decimal)(Quantity * (double)UnitNetPrice);
         Vat = Gross - Net;
-        GrossBeforeDiscount = (decimal)((double)Quantity * (double)GrossBeforeDiscount);
+        GrossBeforeDiscount = (decimal)(Quantity * (double)GrossBeforeDiscount);
       } else { // obliczanie wartosci na podstawie cen i rabatow podanych "od gory"
         // Prices are gross. For example, 12.30 at VAT 23 gives net 10.00. A discount of 10% gives
         // 1.23 off, so 2 units make 22.14 gross, with VAT 4.14 and net 18.00.
@@ -386,7 +386,7 @@ namespace CyvoNo {
         Gross = Math.Round(((decimal)((double)a * Quantity)), 2);
         Vat = Math.Round(((decimal)(((double)Gross * VatP) / (100 + VatP))), 2);
         Net = Gross - Vat;
-        GrossBeforeDiscount = (decimal)((double)Quantity * (double)UnitGrossPrice);
+        GrossBeforeDiscount = (decimal)(Quantity * (double)UnitGrossPrice);
       }
       // Pushes the new totals up to the owner. This runs from every setter, so the owner must be
       // set before any price or quantity setter is called.

@@ -15,7 +15,7 @@ namespace CyvoNo
 
             for (int i = 0; i < itc.GetItems().Count; i++)
             {
-                BillItem ti = (BillItem)itc.GetItems()[i];
+                BillItem ti = itc.GetItems()[i];
                 // Items with number 0 or less are hidden, and so are their components and
                 // comments.
                 if (ti.GetNo() > 0)

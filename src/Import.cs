@@ -94,7 +94,7 @@ namespace CyvoNo
                 Komenda.ExecuteNonQuery();
                 string s_insert = "insert into " + tabela + " (";
                 string s_values = " values (";
-                JsonArray jh = (JsonArray)jo3.GetAsArray("naglowek");
+                JsonArray jh = jo3.GetAsArray("naglowek");
                 for (int i = 0; i < jh.Size(); i++)
                 {
                     JsonStringValue js = (JsonStringValue)jh.GetValue(i);
@@ -111,7 +111,7 @@ namespace CyvoNo
                 s_insert += ")";
                 s_values += ")";
 
-                JsonArray jr = (JsonArray)jo3.GetAsArray("rekordy");
+                JsonArray jr = jo3.GetAsArray("rekordy");
                 for (int i = 0; i < jr.Size(); i++)
                 {
                     Komenda.Parameters.Clear();

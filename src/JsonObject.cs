@@ -22,7 +22,7 @@ namespace CyvoNo
 
         public JsonPair GetPair(int fx)
         {
-            return (JsonPair)pl[fx];
+            return pl[fx];
         }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace CyvoNo
             JsonValue tp = null;
             for (int i=0;i<pl.Count;i++)
             {
-                if (((JsonPair)pl[i]).GetPairName() == fname)
-                    tp=((JsonPair)pl[i]).GetPairValue();
+                if (pl[i].GetPairName() == fname)
+                    tp=pl[i].GetPairValue();
             }
             return tp;
         }
@@ -151,7 +151,7 @@ namespace CyvoNo
             int pl_pointer = 0;
             for (int i = 0; i < pl.Count; i++)
             {
-                JsonPair jp = (JsonPair)pl[i];
+                JsonPair jp = pl[i];
                 fstr += "\"";
                 fstr += jp.GetPairName();
                 fstr += "\"";

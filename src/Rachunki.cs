@@ -448,7 +448,7 @@ namespace CyvoNo
             labelKelner.Text = readerx.GetString(0) + " - " + readerx.GetString(1);
             readerx.Close();
             // The shift summary menu item is enabled only when POS_0036 is granted.
-            itemSummary.Enabled = Convert.ToBoolean(Uprawnienia.Get("POS_0036"));
+            itemSummary.Enabled = Uprawnienia.Get("POS_0036");
 		}
 
         public void filtrow_rach()
@@ -818,7 +818,7 @@ namespace CyvoNo
                 // the confirmation panel answers later, through button6_Click.
                 if ( Bills.GetStatus(id_r) == 3)
                 {
-                    id_r_for_delete = Convert.ToInt32(listView1.FocusedItem.SubItems[4].Text.ToString());
+                    id_r_for_delete = Convert.ToInt32(listView1.FocusedItem.SubItems[4].Text);
                     panel2.Visible = true;
                     Refresh();
                 }

@@ -78,7 +78,7 @@ namespace CyvoNo
                     // substring against that value.
                     if (KonfiguracjaPolaczen.GetKartaWiFi() == "" && ad.IsWireless)
                     {
-                        KonfiguracjaPolaczen.SetKartaWiFi(ad.Name.ToString().Substring(0, 4));
+                        KonfiguracjaPolaczen.SetKartaWiFi(ad.Name.Substring(0, 4));
                     }
                     if (KonfiguracjaPolaczen.GetKartaWiFi() != "" && ad.Name.IndexOf(KonfiguracjaPolaczen.GetKartaWiFi()) >= 0)
                     {

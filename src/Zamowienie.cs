@@ -381,7 +381,7 @@ namespace CyvoNo
 			{
 				// Column 5 holds the bill item number of the row; a missing focused row or a
 				// non-numeric cell both end as 0, so nothing is deleted.
-				count = Convert.ToInt32(this.listView1.FocusedItem.SubItems[5].Text.ToString());
+				count = Convert.ToInt32(this.listView1.FocusedItem.SubItems[5].Text);
 			} 
 			catch(Exception)
 			{
