@@ -567,7 +567,7 @@ namespace CyvoNo
                     }
                 }
             }
-            return i++;
+            return i;
         }
 
         /// <summary>

@@ -137,9 +137,6 @@ namespace CyvoNo
 
             bill1.Load(ident_rach1);
             bill2.Load(ident_rach2);
-            // Called before adding, presumably so that the added items are numbered after bill 2's
-            // existing ones.
-            bill2.GetLastItemNo();
             for (int i = 0; i < bill1.GetItems().Count; i++)
             {
                 bill2.AddItem(bill1.GetItems()[i]);

@@ -37,7 +37,6 @@ namespace CyvoNo
         /// </summary>
         public bool Analysis(ref string fstr, ref int index, JsonCodeType jct)
         {
-            bool te = true;
             if (fstr[index] != '[')
             {
                 return false;
@@ -60,12 +59,11 @@ namespace CyvoNo
             }
             index += 1;
 
-            return te;
+            return true;
         }
 
         public bool Synthesis(ref string fstr, JsonCodeType jct)
         {
-            bool te = true;
             fstr += "[";
 
             int j = 0;
@@ -81,7 +79,7 @@ namespace CyvoNo
 
             fstr += "]";
 
-            return te;
+            return true;
         }
     }
 }

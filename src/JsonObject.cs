@@ -106,7 +106,6 @@ namespace CyvoNo
         /// </summary>
         public bool Analysis(ref string fstr, ref int index, JsonValue.JsonCodeType jct)
         {
-            bool rv = true;
             // The input is assumed well formed: reading past the end throws instead of returning
             // false.
             if (fstr[index] != '{')
@@ -129,15 +128,14 @@ namespace CyvoNo
                 JsonValue jv = GetNextValue(ref fstr, ref index, jct);
                 if (jv != null)
                 {
-                    JsonPair jp = new JsonPair(sname, jv);
-                    pl.Add(jp);
+                    pl.Add(new JsonPair(sname, jv));
                 }
                 else
                     return false;
                 SkipSpaces(ref fstr, ref index);
             }
             index++;
-            return rv;
+            return true;
         }
 
         /// <summary>
@@ -146,7 +144,6 @@ namespace CyvoNo
         /// </summary>
         public bool Synthesis(ref string fstr, JsonValue.JsonCodeType jct)
         {
-            bool rv = true;
             fstr += "{";
             int pl_pointer = 0;
             for (int i = 0; i < pl.Count; i++)
@@ -163,7 +160,7 @@ namespace CyvoNo
                     fstr += ",";
             }
             fstr += "}";
-            return rv;
+            return true;
         }
     }
 }

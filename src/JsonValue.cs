@@ -57,8 +57,7 @@ namespace CyvoNo
                 if (ExtractNextString(ref fstr, ref index, ref variable))
                 {
                     variable = DecodeString(variable);
-                    JsonStringValue jsv = new JsonStringValue(variable);
-                    jv = jsv;
+                    jv = new JsonStringValue(variable);
                 }
             }
             else if (jvt == JsonValueType.jvtNumber)
@@ -66,8 +65,7 @@ namespace CyvoNo
                 double variable = 0.0;
                 if (ExtractNextNumber(ref fstr, ref index, ref variable))
                 {
-                    JsonNumberValue jnv = new JsonNumberValue(variable);
-                    jv = jnv;
+                    jv = new JsonNumberValue(variable);
                 }
             }
             else if (jvt == JsonValueType.jvtObject)
@@ -98,8 +96,7 @@ namespace CyvoNo
                 bool variable = false;
                 if (ExtractNextBoolean(ref fstr, ref index, ref variable))
                 {
-                    JsonBooleanValue jbv = new JsonBooleanValue(variable);
-                    jv = jbv;
+                    jv = new JsonBooleanValue(variable);
                 }
             }
 

@@ -11,10 +11,7 @@ namespace CyvoNo
 {
     class MobileClient
     {
-        #region Section: Fields
-        #endregion
-
-        #region Section: Methods
+        #region Methods
         /// <summary>
         /// Statuses 1, 2, 4 and 7 are exactly the three queues Send processes: bills, splits and
         /// transfers. A selected_idr of 0 or less checks every bill, and a positive one checks only
@@ -265,9 +262,7 @@ namespace CyvoNo
                         // The control thread started after the send is stopped as soon as any data
                         // comes back.
                         receive_thread.Abort();
-                                               
-                        received.ToString();
-                        
+
                         char[] chars = new char[decoder.GetCharCount(received, 0, count)];
                         str_out += new string(chars, 0, decoder.GetChars(received, 0, count, chars, 0));
                     }
@@ -463,8 +458,7 @@ namespace CyvoNo
                                     string jsonstr0 = "";
 
                                     json0.Synthesis(ref jsonstr0, JsonValue.JsonCodeType.jctNone);
-                                    string jsonstr1 = "";
-                                    jsonstr1 = Sender(jsonstr0);
+                                    string jsonstr1 = Sender(jsonstr0);
 
                                     JsonObject json1 = new JsonObject();
                                     json1.Analysis(ref jsonstr1, JsonValue.JsonCodeType.jctNone);

@@ -62,7 +62,7 @@ namespace CyvoNo
             RegistryKey root = rg.OpenSubKey("System\\CurrentControlSet\\Control\\Power\\State\\Suspend");
             string[] a = root.GetSubKeyNames();
             root.Close();
-            return a.GetValue(0).ToString();
+            return a[0];
         }
 
         public static void On()
