@@ -104,7 +104,7 @@ namespace CyvoNo
         /// </summary>
         public static int NewItemNoForTable(int fTableId)
         {
-            int paidold = 10;
+            int poz_st = 10;
 
             System.Data.SQLite.SQLiteCommand cm = glob.bazalite.CreateCommand();
             cm.CommandText = "select max(POZ_ST) from RACHUNKI where ID_ST = @id_st";
@@ -113,14 +113,14 @@ namespace CyvoNo
             dr.Read();
             if (!dr.IsDBNull(0))
             {
-                paidold = System.Convert.ToInt32(dr.GetInt64(0));
+                poz_st = System.Convert.ToInt32(dr.GetInt64(0));
             }
             dr.Dispose();
             cm.Dispose();
 
 
-            paidold++;
-            return paidold;
+            poz_st++;
+            return poz_st;
         }
 
         public void InitNew(int fTableId)

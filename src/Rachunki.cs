@@ -543,14 +543,14 @@ namespace CyvoNo
                 }
 			    Bill rach = new Bill();
 			    rach.InitNew(table_id);
-			    Zamowienie zzz = new Zamowienie(rach);
-			    zzz.ShowDialog();
+			    Zamowienie zamowienie = new Zamowienie(rach);
+			    zamowienie.ShowDialog();
                 // The bill is saved after the order dialog closes and then deleted if it has no
                 // items. Without this, opening and cancelling an order would leave an empty bill
                 // in the list.
                 rach.Update();
                 Bills.DeleteIfNoItems(rach.GetId());
-                zzz.Dispose();
+                zamowienie.Dispose();
 				filtrow_rach();
             }
         }
@@ -575,11 +575,11 @@ namespace CyvoNo
                     if (rach.GetPreAccount() == 0 ||
                         (rach.GetPreAccount() > 0 && Uprawnienia.Get("POS_0028")))
                     {
-                        Zamowienie zzz = new Zamowienie(rach);
-                        zzz.ShowDialog();
+                        Zamowienie zamowienie = new Zamowienie(rach);
+                        zamowienie.ShowDialog();
                         rach.Update();
                         Bills.DeleteIfNoItems(rach.GetId());
-                        zzz.Dispose();
+                        zamowienie.Dispose();
                         filtrow_rach();
                     }
                     else

@@ -135,7 +135,7 @@ namespace CyvoNo
         /// </summary>
         public static void Connect(int timeout, bool silent, bool test_only)
         {
-            bool bNoSoker = false;
+            bool bWarningShown = false;
             IPAddress address = IPAddress.Parse(KonfiguracjaPolaczen.GetSerwerMobile());
             IPEndPoint endPoint1 = new IPEndPoint(address, 2924);
             Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
@@ -167,7 +167,7 @@ namespace CyvoNo
                             Off();
                             if (!silent)
                             {
-                                bNoSoker = true;
+                                bWarningShown = true;
                                 Mess.DoWarning("Błąd połączenia z serwerem ! Sprawdź w czy adres IP dla Mobileserv jest prawidłowy i spróbuj jeszcze raz !");
                             }
                             i = timeout;
@@ -181,7 +181,7 @@ namespace CyvoNo
                             if (!silent)
                             {
                                 Off();
-                                bNoSoker = true;
+                                bWarningShown = true;
                                 Mess.DoWarning("Błąd połączenia z serwerem ! Sprawdź czy na serwerze został włączony Mobileserv i spróbuj jeszcze raz !");
                             }
                             else
@@ -204,10 +204,10 @@ namespace CyvoNo
                 return;
             }
 
-            // bNoSoker stops a second warning when a more specific one has already been shown.
+            // bWarningShown stops a second warning when a more specific one was already shown.
             if (!socket.Connected)
                 if (!silent)
-                    if (!bNoSoker)
+                    if (!bWarningShown)
                         Mess.DoWarning("Błąd połączenia z serwerem !");
         }
 

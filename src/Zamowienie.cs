@@ -309,7 +309,7 @@ namespace CyvoNo
 		}
 		#endregion
 
-		#region bill managment
+		#region bill management
         private void buttonZamknij_Click(object sender, System.EventArgs e)
 		{
 			// The form is closed by setting DialogResult; the bill object is shared with the
@@ -375,20 +375,20 @@ namespace CyvoNo
 
         private void buttonUsun_Click(object sender, System.EventArgs e)
 		{
-			int count;
+			int itemNo;
 
 			try 
 			{
 				// Column 5 holds the bill item number of the row; a missing focused row or a
 				// non-numeric cell both end as 0, so nothing is deleted.
-				count = Convert.ToInt32(this.listView1.FocusedItem.SubItems[5].Text);
+				itemNo = Convert.ToInt32(this.listView1.FocusedItem.SubItems[5].Text);
 			} 
 			catch(Exception)
 			{
-				count = 0;
+				itemNo = 0;
 			}
 
-			if(count > 0) 
+			if(itemNo > 0) 
 			{
 				if(this.IsComment()) 
 				{
@@ -419,14 +419,14 @@ namespace CyvoNo
 				else if(this.IsIngredient() && this.IsPizzaArticle()) 
 				{
 					BillItem article = this.bill.GetItem(this.GetItemNo());
-					BillItem ingradient = article.GetItem(this.GetItemToItemNo());
+					BillItem ingredient = article.GetItem(this.GetItemToItemNo());
 
 					// wygaszenie składnika pizzy 
-					if(ingradient.GetLevel() > 0 && ingradient.GetAdditional() > 0) 
+					if(ingredient.GetLevel() > 0 && ingredient.GetAdditional() > 0) 
 					{
-						ingradient.SetQuantity(0);
-						ingradient.SetAdditional(0);
-						decimal unitGrossPrice = ingradient.GetUnitGrossPrice();
+						ingredient.SetQuantity(0);
+						ingredient.SetAdditional(0);
+						decimal unitGrossPrice = ingredient.GetUnitGrossPrice();
 
 						decimal price = Operacje.GetPriceForArticle(article.GetArtId());
 
@@ -687,7 +687,7 @@ namespace CyvoNo
 
 		/// <summary>
 		/// Method returning true if element in listView is a comment to 
-		/// some ingradient
+		/// some ingredient
 		/// </summary>
 		/// <returns></returns>
 		private bool IsCommentToIngredient()
@@ -698,7 +698,7 @@ namespace CyvoNo
 		}
 
 		/// <summary>
-		/// Method returning true if element in listView is an ingradient 
+		/// Method returning true if element in listView is an ingredient 
 		/// </summary>
 		/// <returns></returns>
 		private bool IsIngredient()
@@ -771,16 +771,16 @@ namespace CyvoNo
             if (this.bill.GetLastItemNo() > 0 && this.listView1.FocusedItem != null && this.IsIngredient())
             {
                 BillItem article = this.bill.GetItem(this.GetItemNo());
-                int level = this.GetItemToItemNo();
-                BillItem ingradient = article.GetItem(level);
+                int ingredientNo = this.GetItemToItemNo();
+                BillItem ingredient = article.GetItem(ingredientNo);
 
-                if (ingradient.GetLevel() > 0 && ingradient.GetAdditional() > 0)
+                if (ingredient.GetLevel() > 0 && ingredient.GetAdditional() > 0)
                 {
                     // if selected article is a menu type call special form for this kind of type
                     if (article.GetArtType() == "S")
                     {
                         Zmiana_skladnika_zestawu zmiana_skladnika_zestawu =
-                            new Zmiana_skladnika_zestawu(article, level);
+                            new Zmiana_skladnika_zestawu(article, ingredientNo);
                         if (zmiana_skladnika_zestawu.ShowDialog() == DialogResult.OK)
                         {
                             zmiana_skladnika_zestawu.Dispose();
@@ -794,7 +794,7 @@ namespace CyvoNo
                     // if not it is Pizza article - call form for Pizza's type
                     else
                     {
-                        Zmiana_skladnika_pizzy zmiana_skladnika_pizzy = new Zmiana_skladnika_pizzy(article, level);
+                        Zmiana_skladnika_pizzy zmiana_skladnika_pizzy = new Zmiana_skladnika_pizzy(article, ingredientNo);
                         if (zmiana_skladnika_pizzy.ShowDialog() == DialogResult.OK)
                         {
                             zmiana_skladnika_pizzy.Dispose();
