@@ -160,9 +160,8 @@ namespace CyvoNo
                     }
                     catch (SocketException ex)
                     {
-                        // 10060 is the Winsock timeout code. The card is switched off and retrying
-                        // stops.
-                        if (ex.ErrorCode == 10060)
+                        // On a timeout the card is switched off and retrying stops.
+                        if (ex.ErrorCode == (int)SocketError.TimedOut)
                         {
                             Off();
                             if (!silent)
@@ -172,7 +171,7 @@ namespace CyvoNo
                             }
                             i = timeout;
                         }
-                        else if (ex.ErrorCode == 10056)
+                        else if (ex.ErrorCode == (int)SocketError.IsConnected)
                         {
                             i = timeout;
                         }
